@@ -1,0 +1,11 @@
+using UnityEngine;
+using Unity.Mathematics;
+
+/// <summary>
+/// Elements get Init once with their renderer, then FrameUpdate each frame.
+/// </summary>
+public interface IMiniRenderable
+{
+    void Init(MiniRenderer R);
+    void FrameUpdate();
+}
