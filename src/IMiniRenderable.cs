@@ -1,5 +1,4 @@
 using UnityEngine;
-using Unity.Mathematics;
 
 /// <summary>
 /// Elements get Init once with their renderer, then FrameUpdate each frame.

@@ -321,7 +321,7 @@ public class sCameraController : MonoBehaviour
             facing = Vector3.Slerp(facing, targetFacing, Time.deltaTime * 8f);
 
             // Keeps the look within 30° of the pivot's forward.
-            targetFacing = GetDirectionWithinLimit(firstPersonPivot.forward, targetFacing, 30f);
+            facing = GetDirectionWithinLimit(firstPersonPivot.forward, facing, 30f);
 
             // The up hint may lean at most 10° from world up, which bounds how far the view rolls
             // with the car.
