@@ -56,6 +56,7 @@ public class CameraControllerTests
         var s = ExampleScene.Build();
         Transform rig = s.chase.transform, cam = s.chase.cam.transform;
         s.chase.fixedPerspective = true;
+        // Fixed view overrides first person, stick included.
         s.chase.firstPerson = true;
         s.Look(1, 0);
         s.Drive(new Vector3(0, 0, 5), 4f);
