@@ -9,8 +9,9 @@ namespace UnityEngine
 {
     public class Object
     {
-        public static T FindFirstObjectByType<T>() where T : Object =>
-            GameObject.scene.SelectMany(g => g.components).OfType<T>().FirstOrDefault();
+        public static T FindFirstObjectByType<T>() where T : Object => All<T>().FirstOrDefault();
+
+        internal static IEnumerable<T> All<T>() => GameObject.scene.SelectMany(g => g.components).OfType<T>();
     }
 
     public sealed class GameObject : Object
@@ -162,13 +163,13 @@ namespace UnityEngine
         public static void RunFrame(float dt)
         {
             Time.deltaTime = dt;
-            var behaviours = GameObject.scene.SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
+            var behaviours = Object.All<MonoBehaviour>().ToList();
             foreach (var b in behaviours.Where(b => !b.started))
             {
                 b.started = true;
                 Send(b, "Start");
             }
-            foreach (var rb in GameObject.scene.SelectMany(g => g.components).OfType<Rigidbody>())
+            foreach (var rb in Object.All<Rigidbody>())
             {
                 rb.transform.position += rb.linearVelocity * dt;
             }
