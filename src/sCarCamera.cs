@@ -22,7 +22,7 @@ public class sCarCamera : MonoBehaviour
 
     public List<Settings> cameraSettings;
 
-    private Vector3 targetStartLocation;
+    private Vector3[] targetStartLocation;
 
     private Transform carCamera;
     private float cameraDistance;
@@ -41,7 +41,12 @@ public class sCarCamera : MonoBehaviour
         // Detached to the scene root so it follows only through the lerps below.
         transform.parent = null;
         car = currentSettings.target.GetComponentInParent<sCarController>();
-        targetStartLocation = currentSettings.target.localPosition;
+        // Each preset's target leads ahead of its own start, not the starting preset's.
+        targetStartLocation = new Vector3[cameraSettings.Count];
+        for (int i = 0; i < cameraSettings.Count; i++)
+        {
+            targetStartLocation[i] = cameraSettings[i].target.localPosition;
+        }
         carCamera = GetComponentInChildren<Camera>().transform;
         cameraDistance = carCamera.localPosition.magnitude;
         startRotation = transform.rotation;
@@ -159,7 +164,7 @@ public class sCarCamera : MonoBehaviour
             else
             {
                 // Leads ahead with speed. 20/240 at speed 24 puts it 2 forward of its start.
-                currentSettings.target.localPosition = Vector3.Lerp(currentSettings.target.localPosition, targetStartLocation + Vector3.forward * car.rb.linearVelocity.magnitude * currentSettings.velocityContribution, Time.deltaTime * 2f);
+                currentSettings.target.localPosition = Vector3.Lerp(currentSettings.target.localPosition, targetStartLocation[settingsIndex] + Vector3.forward * car.rb.linearVelocity.magnitude * currentSettings.velocityContribution, Time.deltaTime * 2f);
             }
             
         }

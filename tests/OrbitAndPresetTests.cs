@@ -78,6 +78,17 @@ public class OrbitAndPresetTests
     }
 
     [Fact]
+    public void EachPresetsTargetLeadsAheadOfItsOwnStart()
+    {
+        var s = ExampleScene.Build();
+        Transform target = s.presets.cameraSettings[1].target;
+        target.localPosition = new Vector3(1, 1.5f, 0);
+        ExampleScene.Press(KeyCode.Alpha2);
+        s.Drive(new Vector3(0, 0, 24), 3f);
+        Assert.True(Vector3.Distance(new Vector3(1, 1.5f, 2), target.localPosition) < 0.02f);
+    }
+
+    [Fact]
     public void WallPullsThePresetCameraInNoCloserThan3()
     {
         var s = ExampleScene.Build();
