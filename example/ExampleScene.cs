@@ -105,25 +105,25 @@ public class ExampleScene
         Run(0.1f);
 
         s.Drive(new Vector3(0, 0, 10), 2f);
-        Console.WriteLine($"job 1 chase: car {car.position} rig {rig.position} facing {rig.forward} fov {s.chase.cam.fieldOfView:F1} camera distance {cam.localPosition.magnitude:F2} carTarget {s.chase.carTarget.position} far clip {s.chase.cam.farClipPlane:F0}");
+        Console.WriteLine($"chase: car {car.position} rig {rig.position} facing {rig.forward} fov {s.chase.cam.fieldOfView:F1} camera distance {cam.localPosition.magnitude:F2} carTarget {s.chase.carTarget.position} far clip {s.chase.cam.farClipPlane:F0}");
         s.Drive(new Vector3(0, 0, -10), 0.5f);
         Vector3 reversing = rig.forward;
         s.Drive(new Vector3(0.3f, 0, 0), 0.5f);
-        Console.WriteLine($"job 1 chase: reversing facing {reversing}, crawling sideways at 0.3 facing {rig.forward}");
+        Console.WriteLine($"chase: reversing facing {reversing}, crawling sideways at 0.3 facing {rig.forward}");
 
         s.chase.fixedPerspective = true;
         s.Drive(new Vector3(0, 0, 5), 3f);
-        Console.WriteLine($"job 2 fixed: facing {rig.forward} camera pitch {cam.localEulerAngles.x:F1} fov {s.chase.cam.fieldOfView:F1} height over target {rig.position.y - s.chase.target.position.y:F2}");
+        Console.WriteLine($"fixed: facing {rig.forward} camera pitch {cam.localEulerAngles.x:F1} fov {s.chase.cam.fieldOfView:F1} height over target {rig.position.y - s.chase.target.position.y:F2}");
         s.chase.onePointPerspective = true;
         Run(2f);
-        Console.WriteLine($"job 2 one-point: facing {rig.forward}");
+        Console.WriteLine($"one-point: facing {rig.forward}");
 
         s.chase.fixedPerspective = false;
         s.chase.onePointPerspective = false;
         s.chase.firstPerson = true;
         s.Look(1f, 0f);
         Run(2f);
-        Console.WriteLine($"job 3 first person: rig {rig.position} pivot {s.chase.firstPersonPivot.position} off pivot facing {Vector3.Angle(rig.forward, s.chase.firstPersonPivot.forward):F1}° fov {s.chase.cam.fieldOfView:F1} camera {cam.localPosition} look yaw {Yaw(cam):F1}°");
+        Console.WriteLine($"first person: rig {rig.position} pivot {s.chase.firstPersonPivot.position} off pivot facing {Vector3.Angle(rig.forward, s.chase.firstPersonPivot.forward):F1}° fov {s.chase.cam.fieldOfView:F1} camera {cam.localPosition} look yaw {Yaw(cam):F1}°");
         s.Look(0f, 0f);
 
         s.chase.firstPerson = false;
@@ -131,7 +131,7 @@ public class ExampleScene
         float open = cam.localPosition.magnitude, presetOpen = s.presets.GetComponentInChildren<Camera>().transform.localPosition.magnitude;
         s.Drive(new Vector3(0, 0, -10), car.position.z / 10f + 0.3f);
         s.Drive(Vector3.zero, 1f);
-        Console.WriteLine($"job 4 wall: car {car.position} chase camera distance {open:F2} -> {cam.localPosition.magnitude:F2} fixed offset {s.chase.fixedCameraOffset:F2} fov {s.chase.cam.fieldOfView:F1}; preset camera distance {presetOpen:F2} -> {s.presets.GetComponentInChildren<Camera>().transform.localPosition.magnitude:F2}");
+        Console.WriteLine($"wall: car {car.position} chase camera distance {open:F2} -> {cam.localPosition.magnitude:F2} fixed offset {s.chase.fixedCameraOffset:F2} fov {s.chase.cam.fieldOfView:F1}; preset camera distance {presetOpen:F2} -> {s.presets.GetComponentInChildren<Camera>().transform.localPosition.magnitude:F2}");
 
         car.localEulerAngles = new Vector3(0, 90, 0);
         s.Drive(new Vector3(10, 0, 0), 1f);
@@ -139,7 +139,7 @@ public class ExampleScene
         s.chase.ClampRotation();
         float clamped = Yaw(rig);
         s.chase.ResetFacing();
-        Console.WriteLine($"job 5 rig yaw {turned:F1}°, ClampRotation {clamped:F1}°, ResetFacing {Yaw(rig):F1}°");
+        Console.WriteLine($"clamp and reset: rig yaw {turned:F1}°, ClampRotation {clamped:F1}°, ResetFacing {Yaw(rig):F1}°");
 
         Transform pitch = s.orbit.target, yaw = s.orbit.pivot;
         Input.axes["Mouse X"] = 1f;
@@ -154,7 +154,7 @@ public class ExampleScene
         bool paused = PauseSystem.paused;
         float before = Yaw(yaw);
         Run(0.5f);
-        Console.WriteLine($"job 6 orbit: mouse {mouse}; stick {stick}; paused cursor {Cursor.lockState} yaw {before:F1}° -> {Yaw(yaw):F1}°");
+        Console.WriteLine($"orbit: mouse {mouse}; stick {stick}; paused cursor {Cursor.lockState} yaw {before:F1}° -> {Yaw(yaw):F1}°");
         Input.axes.Clear();
         Press(KeyCode.Escape);
         Run(FrameTime);
@@ -169,10 +169,10 @@ public class ExampleScene
         Press(KeyCode.Alpha2);
         int second = s.presets.settingsIndex;
         Press(KeyCode.Alpha3);
-        Console.WriteLine($"job 7 presets: lead at speed 24 {ground:F2}, in the air {air}; key 2 -> preset {second}, key 3 -> preset {s.presets.settingsIndex}");
+        Console.WriteLine($"presets: lead at speed 24 {ground:F2}, in the air {air}; key 2 -> preset {second}, key 3 -> preset {s.presets.settingsIndex}");
 
-        Console.WriteLine($"job 8 mini renderer: Init {s.element.inits} time(s) with its renderer {s.element.renderer != null}, FrameUpdate {s.element.frames} times");
-        Console.WriteLine($"job 9 pause: {unpaused}");
+        Console.WriteLine($"mini renderer: Init {s.element.inits} time(s) with its renderer {s.element.renderer != null}, FrameUpdate {s.element.frames} times");
+        Console.WriteLine($"pause: {unpaused}");
     }
 }
 
