@@ -56,11 +56,11 @@ public class sCameraRotate : MonoBehaviour
             maxRotation = 10;
         }
 
-        float dirference = car.rb.linearVelocity.magnitude / 10f;
+        float returnSpeed = car.rb.linearVelocity.magnitude / 10f;
 
         if (car.GuyActive)
         {
-            dirference = 0.5f;
+            returnSpeed = 0.5f;
         }
 
         targetRotation += new Vector3(deltaX, -deltaY);
@@ -71,7 +71,7 @@ public class sCameraRotate : MonoBehaviour
 
         // Drifts back to centre faster at speed, at speed/10 per second. At rest it never
         // recentres unless GuyActive.
-        targetRotation = Vector3.Lerp(targetRotation, Vector3.zero, Time.deltaTime * dirference);
+        targetRotation = Vector3.Lerp(targetRotation, Vector3.zero, Time.deltaTime * returnSpeed);
 
         rotation = Vector3.Lerp(rotation, targetRotation, Time.deltaTime * 4f);
 
