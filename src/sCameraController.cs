@@ -325,9 +325,9 @@ public class sCameraController : MonoBehaviour
 
             // The up hint may lean at most 10° from world up, which bounds how far the view rolls
             // with the car.
-            Vector3 right = GetDirectionWithinLimit(firstPersonPivot.up, Vector3.up, 10f);
+            Vector3 up = GetDirectionWithinLimit(firstPersonPivot.up, Vector3.up, 10f);
 
-            transform.LookAt(transform.position + facing, right);
+            transform.LookAt(transform.position + facing, up);
 
             newFov = 90f;
         }
@@ -351,15 +351,15 @@ public class sCameraController : MonoBehaviour
         
 
         //move camera out depending on fast you're going
-        Vector3 e = camDirection * (camDistance + vel.magnitude * velocityScaleDistance);
+        Vector3 camPosition = camDirection * (camDistance + vel.magnitude * velocityScaleDistance);
 
         if (firstPerson && fixedPerspective == false)
         {
-            e = Vector3.zero;
+            camPosition = Vector3.zero;
         }
         // Distance grows with speed. camDistance 5, speed 20 and scale 0.05 give 6. First person
         // pins the camera to the rig origin.
-        cam.transform.localPosition = Vector3.Lerp(cam.transform.localPosition, e, Time.deltaTime * 4);
+        cam.transform.localPosition = Vector3.Lerp(cam.transform.localPosition, camPosition, Time.deltaTime * 4);
     }
 
     public void ClampRotation()
