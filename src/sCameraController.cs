@@ -389,9 +389,7 @@ public class sCameraController : MonoBehaviour
         // limit gives t 0.5, which is 30°. A zero angle gives infinity, clamped to 1.
         float lerpTime = maxAngle / angle;
 
-        Vector3 f = Vector3.Slerp(initialDirection, targetDirection, lerpTime);
-
-        return f;
+        return Vector3.Slerp(initialDirection, targetDirection, lerpTime);
     }
 
     /// <summary>
