@@ -183,9 +183,9 @@ public class CountingElement : MonoBehaviour, IMiniRenderable
     public int inits;
     public int frames;
 
-    public void Init(MiniRenderer R)
+    public void Init(MiniRenderer renderer)
     {
-        renderer = R;
+        this.renderer = renderer;
         inits++;
     }
 

@@ -5,6 +5,6 @@ using UnityEngine;
 /// </summary>
 public interface IMiniRenderable
 {
-    void Init(MiniRenderer R);
+    void Init(MiniRenderer renderer);
     void FrameUpdate();
 }
